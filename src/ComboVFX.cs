@@ -1,0 +1,28 @@
+using FENRANO.EventsService;
+using UnityEngine;
+
+public class ComboVFX : MonoBehaviour
+{
+    public ParticlePlexus slowParticles;
+    public ParticlePlexus fastParticles;
+
+    public void Awake()
+    {
+        EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
+        EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboCommand);
+    }
+
+    private void HandleGameDataLoadedEvent(GameDataLoadedEvent evt)
+    {
+        // Null is accepted because the handler reads only DataCenter, never the event.
+        HandleComboCommand(null);
+    }
+    
+    private void HandleComboCommand(ComboFactorUpdateEvent evt)
+    {
+        // Combo factor 1 or less gives zero lines; each step above adds 3 slow and 4 fast lines,
+        // capped at factor 11 (30 and 40).
+        slowParticles.maxLineRenderers = Mathf.Clamp(DataCenter.GameData.comboFactor - 1, 0, 10) * 3;
+        fastParticles.maxLineRenderers = Mathf.Clamp(DataCenter.GameData.comboFactor - 1, 0, 10) * 4;
+    }
+}
