@@ -4,6 +4,21 @@ using UnityEngine;
 
 
 /// <summary>
+/// What MenuManager opens, closes and sends the back key to.
+/// </summary>
+public abstract class Menu : MonoBehaviour
+{
+    /// <summary>
+    /// Set by each menu's scene: a closed menu is destroyed rather than hidden.
+    /// </summary>
+    public bool DestroyWhenClosed;
+
+    public abstract IEnumerator OpenSequence();
+    public abstract IEnumerator CloseSequence();
+    public abstract void OnBackPressed();
+}
+
+/// <summary>
 /// At most one live instance per T. Instance is set in Awake and cleared in OnDestroy; a second
 /// instance overwrites it.
 /// </summary>

@@ -50,8 +50,8 @@ public class VFXPool : MonoBehaviour
         vfx.transform.rotation = rotation;
 
         // The prefab needs a ParticleSystem in its children. The tint is set before activation, so
-        // the effect starts with that color.
-        var ps = vfx.GetComponentInChildren<ParticleSystem>();
+        // the effect starts with that color; the search includes the still inactive instance.
+        var ps = vfx.GetComponentInChildren<ParticleSystem>(true);
         var main = ps.main;
         main.startColor = color;
 

@@ -60,6 +60,29 @@ namespace FENRANO.EventsService
         }
     }
 
+    public class NewLineCommand : GameCommand
+    {
+        public List<Tile> tiles;
+
+        public NewLineCommand(List<Tile> tiles)
+        {
+            this.tiles = GameCommand.CopyTilesList(tiles);
+        }
+    }
+
+    /// <summary>
+    /// The points a turn added, which undo takes off again.
+    /// </summary>
+    public class ScoreCommand : GameCommand
+    {
+        public int score;
+
+        public ScoreCommand(int score)
+        {
+            this.score = score;
+        }
+    }
+
     public class RestartCommand : GameCommand
     {
     }
@@ -133,6 +156,17 @@ namespace FENRANO.EventsService
             this.destColumnId = destColumnId;
         }
     }
+    public class ColumnDropEvent : IEvent
+    {
+        public int sourceColumnId;
+        public int destColumnId;
+        public ColumnDropEvent(int sourceColumnId, int destColumnId)
+        {
+            this.sourceColumnId = sourceColumnId;
+            this.destColumnId = destColumnId;
+        }
+    }
+
     /// <summary>
     /// True blocks input and false releases it.
     /// </summary>

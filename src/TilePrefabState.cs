@@ -1,0 +1,9 @@
+public enum TilePrefabState
+{
+    Normal,
+    Marker,
+    Pointer,
+    Grabbed,
+    Match,
+    Blank
+}
