@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
@@ -15,7 +16,8 @@ namespace UnityEngine
     {
         static readonly JsonSerializerOptions options = new JsonSerializerOptions
         {
-            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { UseFields } }
+            TypeInfoResolver = new DefaultJsonTypeInfoResolver { Modifiers = { UseFields } },
+            Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping
         };
 
         static void UseFields(JsonTypeInfo info)
@@ -97,7 +99,7 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-            File.WriteAllText(path, JsonSerializer.Serialize(Values));
+            File.WriteAllText(path, JsonSerializer.Serialize(Values, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
         }
     }
 }

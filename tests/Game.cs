@@ -1,0 +1,65 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+/// <summary>
+/// Starts the example's scene in its own process, types the commands and returns what it printed.
+/// </summary>
+public static class Game
+{
+    public static string NewPrefs()
+    {
+        return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs.json");
+    }
+
+    /// <summary>
+    /// Commands that start with -- are the example's own options, such as --screen 1080x2340.
+    /// </summary>
+    public static string Play(string prefs, params string[] commands)
+    {
+        ProcessStartInfo start = new ProcessStartInfo("dotnet")
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+        };
+        start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "example.dll"));
+        start.ArgumentList.Add("--prefs");
+        start.ArgumentList.Add(prefs);
+        foreach (string option in commands.Where(c => c.StartsWith("--")))
+        {
+            start.ArgumentList.Add(option.Split(' ')[0]);
+            start.ArgumentList.Add(option.Split(' ')[1]);
+        }
+        using Process process = Process.Start(start);
+        process.StandardInput.Write(string.Join("\n", commands.Where(c => !c.StartsWith("--"))) + "\n");
+        process.StandardInput.Close();
+        string output = process.StandardOutput.ReadToEnd();
+        process.WaitForExit();
+        return output;
+    }
+
+    /// <summary>
+    /// What the screen showed last: the print after the last command.
+    /// </summary>
+    public static string LastScreen(string output)
+    {
+        return output.Substring(output.LastIndexOf("--- "));
+    }
+
+    /// <summary>
+    /// The board rows of a screen, top row first, without the line above the preview rows.
+    /// </summary>
+    public static string Board(string screen)
+    {
+        return string.Join("\n", screen.Split('\n').Where(l => l.StartsWith("|")));
+    }
+
+    /// <summary>
+    /// What the game stored under a key in the prefs file.
+    /// </summary>
+    public static string Pref(string prefs, string key)
+    {
+        return System.Text.Json.JsonDocument.Parse(File.ReadAllText(prefs)).RootElement.GetProperty(key).GetString();
+    }
+}
