@@ -117,13 +117,14 @@ public static class Program
     }
 
     /// <summary>
-    /// Runs frames until the board stops executing a turn, at least a second (a new board rises
-    /// in that time) and at most a minute, then prints the screen.
+    /// Runs frames until the board stops executing a turn or shows the game over, at least a second
+    /// (a new board rises in that time) and at most a minute, then prints the screen.
     /// </summary>
     static void RunUntilIdle()
     {
         Frames(Rate);
-        for (int i = 0; i < 60 * Rate && BoardController.Instance != null && BoardController.Instance.IsExecutingCommands; i++)
+        BoardController board = BoardController.Instance;
+        for (int i = 0; i < 60 * Rate && board != null && board.IsExecutingCommands && !(board.IsGameOver && OpenMenus.OfType<GameOverPopup>().Any()); i++)
         {
             Engine.Step();
         }

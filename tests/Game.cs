@@ -62,4 +62,31 @@ public static class Game
     {
         return System.Text.Json.JsonDocument.Parse(File.ReadAllText(prefs)).RootElement.GetProperty(key).GetString();
     }
+
+    /// <summary>
+    /// A prefs file with a returning player and a game in slot 0 whose board has these rows, top
+    /// row first and row 0 last, letters for colours, W for blank and dots for empty cells.
+    /// </summary>
+    public static string SavedGame(string[] rows, int lineNumber, Action<GameData> change = null, Action<PlayerData> player = null)
+    {
+        DataCenter.LoadStaticData();
+        GameData game = new GameData { seed = 1, lineNumber = lineNumber };
+        for (int r = 0; r < rows.Length; r++)
+        {
+            for (int x = 0; x < rows[r].Length; x++)
+            {
+                if (rows[r][x] != '.') game.grid[x, rows.Length - 1 - r] = new Tile("ABCDW".IndexOf(rows[r][x]), x, rows.Length - 1 - r);
+            }
+        }
+        change?.Invoke(game);
+        PlayerData playerData = new PlayerData { isNewPlayer = false };
+        player?.Invoke(playerData);
+        string prefs = NewPrefs();
+        File.WriteAllText(prefs, System.Text.Json.JsonSerializer.Serialize(new System.Collections.Generic.Dictionary<string, string>
+        {
+            ["PlayerData"] = UnityEngine.JsonUtility.ToJson(playerData),
+            ["GameData_0"] = UnityEngine.JsonUtility.ToJson(game),
+        }));
+        return prefs;
+    }
 }

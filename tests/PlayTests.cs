@@ -1,0 +1,120 @@
+using System.Linq;
+using Xunit;
+
+public class PlayTests
+{
+    static readonly string[] Chain = { "B......", "BB....D", "AA.ADDC", "CDCDCDC", "DCDCDCD", "CDCDCDC" };
+    static readonly string[] Full = Enumerable.Range(0, 13).Select(r => string.Concat(Enumerable.Range(0, 7).Select(x => (x + r) % 2 == 0 ? 'A' : 'B'))).ToArray();
+    static readonly string[] Level1 = { "wait 2", "click TutorialTap", "click EndTutorialYes", "levels", "click SelectLevel 1", "click RestartLevel" };
+
+    static string[] Screens(string output)
+    {
+        return output.Split("\n> ").Select(Game.LastScreen).ToArray();
+    }
+
+    /// <summary>
+    /// What each command printed, sounds included; the start's is first.
+    /// </summary>
+    static string[] Parts(string output)
+    {
+        return output.Split("\n> ");
+    }
+
+    [Fact]
+    public void NewGameRisesWithTheFourLinesOfItsSeed()
+    {
+        string board = Game.Board(Screens(Game.Play(Game.NewPrefs(), Level1)).Last());
+        Assert.EndsWith("|.......|\n|AABCBBB|\n|CABAAAC|\n|CBABCCC|\n|AABCACA|", board);
+    }
+
+    [Fact]
+    public void LinesFollowTheColourAndBlankRulesAndReplayFromTheSeed()
+    {
+        DataCenter.LoadStaticData();
+        LevelMap map = new LevelMap();
+        map.LoadLevel(42);
+        var lines = Enumerable.Range(0, 60).Select(map.GetLine).ToList();
+        Assert.All(lines.Take(10), l => Assert.All(l, t => Assert.InRange(t, 0, 2)));
+        Assert.Contains(3, lines.Skip(10).Where((l, i) => (i + 10) % 25 != 0).SelectMany(l => l));
+        Assert.Equal(new[] { 4, 4, 4, 4, 4, 4, 4 }, lines[25]);
+        Assert.Equal(new[] { 4, 4, 4, 4, 4, 4, 4 }, lines[50]);
+        Assert.Equal(lines[12], map.GetLine(12));
+        Assert.Equal(lines[30], map.GetLine(30));
+    }
+
+    [Fact]
+    public void SelectLiftsTheTopRunSlideMovesThePointerAndReleaseOverTheSourceCancels()
+    {
+        string[] screens = Screens(Game.Play(Game.NewPrefs(), Level1.Concat(new[] { "press 2", "enter 3", "enter 2", "release" }).ToArray()));
+        Assert.Contains("  B    \n", screens[7]);
+        Assert.Contains("|AAbCBBB|", screens[7]);
+        Assert.Contains("|...*...|", screens[8]);
+        Assert.Contains("   B   \n", screens[8]);
+        Assert.DoesNotContain("*", screens[9]);
+        Assert.Equal(Game.Board(screens[6]), Game.Board(screens[10]));
+    }
+
+    [Fact]
+    public void MoveClearsChainsScoresByFactorAndTheFactorDecays()
+    {
+        string output = Game.Play(Game.SavedGame(Chain, 10), "wait 2", "drag 3 2", "wait 1", "wait 5", "drag 6 5");
+        string[] turns = output.Split("> drag");
+        Assert.Contains("sound: Match1 on Effects2\nsound: Match2 on Effects1\nsound: NextLine on Effects2\n", turns[1]);
+        Assert.Contains("|......D|\n|....DDC|\n|CDCDCDC|\n+-------+\n|DCDCDCD|\n|CDCDCDC|\n|DAAABDB|", turns[1]);
+        Assert.Contains("Score: 12;", turns[1]);
+        Assert.Contains("sound: Match1", turns[2]);
+        Assert.DoesNotContain("Match2", turns[2]);
+    }
+
+    [Fact]
+    public void UndoRevertsTheTurnAndWhiteLinesRechargeOnlyOnce()
+    {
+        string output = Game.Play(Game.SavedGame(Chain, 28, g => g.undosAvailable = 3), "wait 2", "click UndoButton", "drag 3 2", "click UndoButton", "drag 3 2");
+        string[] parts = Parts(output), screens = Screens(output);
+        Assert.DoesNotContain("sound: Undo", parts[2]);
+        Assert.Contains("UndoCounter: 3;", screens[2]);
+        Assert.Contains("sound: WhiteLine", parts[3]);
+        Assert.Contains("UndoCounter: 4;", screens[3]);
+        Assert.Contains("sound: Undo", parts[4]);
+        Assert.Equal(Game.Board(screens[1]), Game.Board(screens[4]));
+        Assert.Contains("Score: 0; UndoCounter: 5;", screens[4]);
+        Assert.Contains("sound: WhiteLine", parts[5]);
+        Assert.Contains("UndoCounter: 5;", screens[5]);
+    }
+
+    [Fact]
+    public void GameOverBlanksTheBoardAndUndoFromThePopupRestoresIt()
+    {
+        string output = Game.Play(Game.SavedGame(Full, 30), "wait 2", "drag 0 1", "click GameOverUndo");
+        string[] screens = Screens(output);
+        Assert.Contains("sound: Death", Parts(output)[2]);
+        Assert.Contains("|#######|", screens[2]);
+        Assert.Contains("[GameOverPopup]", screens[2]);
+        Assert.Equal(Game.Board(screens[1]), Game.Board(screens[3]));
+        Assert.DoesNotContain("GameOverPopup", screens[3]);
+        Assert.Contains("UndoCounter: 6;", screens[3]);
+        Assert.Contains("[GameOverPopup]", Game.LastScreen(Game.Play(Game.SavedGame(Full, 30, g => g.undosAvailable = 0), "wait 2", "drag 0 1", "click GameOverUndo")));
+    }
+
+    [Fact]
+    public void DemoPlaysTheBestMoveAndATutorialGameOverStartsANewTutorialGame()
+    {
+        string output = Game.Play(Game.SavedGame(Chain, 10), "wait 2", "click MenuButton", "click Options", "click Autoplay", "wait 3");
+        Assert.Contains("sound: Match1 on Effects2\nsound: Match2 on Effects1\n", output);
+        output = Game.Play(Game.SavedGame(Full, 30), "wait 2", "click MenuButton", "click Options", "click Autoplay", "wait 3");
+        string[] screens = Screens(output);
+        Assert.Contains("sound: Death", Parts(output)[5]);
+        Assert.DoesNotContain("GameOverPopup", screens[5]);
+        Assert.Contains("|.......|", Game.Board(screens[5]));
+    }
+
+    [Fact]
+    public void PlayTimeCountsOnlyWhileTheMenuIsClosed()
+    {
+        string prefs = Game.SavedGame(Chain, 5, null, p => p.resetOnTimeAttack = true);
+        string[] screens = Screens(Game.Play(prefs, "wait 2", "click MenuButton", "wait 10", "click CloseMenu"));
+        Assert.Contains("Timer: 0:02;", screens[1]);
+        Assert.Contains("Timer: 0:02;", screens[3]);
+        Assert.Contains("Timer: 0:03;", screens[4]);
+    }
+}
