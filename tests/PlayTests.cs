@@ -57,8 +57,10 @@ public class PlayTests
     [Fact]
     public void MoveClearsChainsScoresByFactorAndTheFactorDecays()
     {
-        string output = Game.Play(Game.SavedGame(Chain, 10), "wait 2", "drag 3 2", "wait 1", "wait 5", "drag 6 5");
-        string[] turns = output.Split("> drag");
+        string output = Game.Play(Game.SavedGame(Chain, 10), "wait 2", "press 2", "enter 3", "release", "drag 3 2", "wait 1", "wait 5", "drag 6 5");
+        string[] screens = Screens(output), turns = output.Split("> drag");
+        Assert.Equal(Game.Board(screens[1]), Game.Board(screens[3]));
+        Assert.DoesNotContain("*", screens[3]);
         Assert.Contains("sound: Match1 on Effects2\nsound: Match2 on Effects1\nsound: NextLine on Effects2\n", turns[1]);
         Assert.Contains("|......D|\n|....DDC|\n|CDCDCDC|\n+-------+\n|DCDCDCD|\n|CDCDCDC|\n|DAAABDB|", turns[1]);
         Assert.Contains("Score: 12;", turns[1]);
