@@ -705,7 +705,8 @@ namespace UnityEngine
     static class Serialization
     {
         /// <summary>
-        /// Copies what the engine serializes: a script's public and [SerializeField] fields, and
+        /// Copies what the engine serializes: a script's public and [SerializeField] fields (not
+        /// dictionaries, which the engine cannot store), and
         /// every field of the engine's own components.
         /// </summary>
         internal static void CopyFields(Component source, Component target, Dictionary<Object, Object> map)
@@ -726,6 +727,7 @@ namespace UnityEngine
         internal static bool IsSerialized(FieldInfo field)
         {
             return !field.IsInitOnly && !field.IsNotSerialized && !typeof(Delegate).IsAssignableFrom(field.FieldType) &&
+                !typeof(IDictionary).IsAssignableFrom(field.FieldType) &&
                 (field.IsPublic || field.IsDefined(typeof(SerializeField)));
         }
 

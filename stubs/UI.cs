@@ -134,7 +134,7 @@ namespace UnityEngine.UI
         {
         }
 
-        bool on;
+        bool on = true;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 

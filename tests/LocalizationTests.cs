@@ -8,6 +8,7 @@ using FENRANO.Localization.Culture;
 using FENRANO.Localization.Logging;
 using Xunit;
 
+[Collection("engine")]
 public class LocalizationTests
 {
     static CultureDefinition LoadFor(string uiCulture)

@@ -1,6 +1,7 @@
 using System.Linq;
 using Xunit;
 
+[Collection("engine")]
 public class MenuTests
 {
     static readonly string[] Chain = { "B......", "BB....D", "AA.ADDC", "CDCDCDC", "DCDCDCD", "CDCDCDC" };
