@@ -99,6 +99,8 @@ public static class Program
             case "quit":
                 Engine.SendToAll("OnApplicationQuit");
                 return false;
+            case "kill":
+                return false;
             default:
                 Console.WriteLine("unknown command: " + string.Join(' ', words));
                 break;

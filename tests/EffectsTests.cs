@@ -66,6 +66,29 @@ public class EffectsTests
     }
 
     [Fact]
+    public void UndoEffectIsOnOnlyDuringAnUndoAndPlaysTheUndoSound()
+    {
+        SoundManager sound = SoundManager.instance ?? Build<SoundManager>((go, s) =>
+        {
+            s.sfxSource = go.AddComponent<AudioSource>();
+            s.sfxSource2 = new GameObject("Second").AddComponent<AudioSource>();
+        });
+        ParticlePlexus effect = null;
+        Build<ActivateOnUndo>((go, a) =>
+        {
+            effect = go.AddComponent<ParticlePlexus>();
+            effect.enabled = false;
+            Scene.Set(a, "component", effect);
+            Scene.Set(a, "undoSfx", new AudioClip { name = "Undo" });
+        });
+        EventDispatcher.Raise(new UndoStartEvent());
+        Assert.True(effect.enabled);
+        Assert.Contains("Undo", new[] { sound.sfxSource.clip.name, sound.sfxSource2.clip.name });
+        EventDispatcher.Raise(new UndoFinishEvent());
+        Assert.False(effect.enabled);
+    }
+
+    [Fact]
     public void ExplosionsTakeTheTileColourGrowThePoolAndComeBackAfterTheirTime()
     {
         GameObject prefab = Engine.Prefab(new GameObject("Explosion"));
