@@ -39,40 +39,42 @@ public class EffectsTests
         return game;
     }
 
-    [Fact]
-    public void SoundsAlternateSourcesAndRandomizedOnesUseTheFirstAtAPitchInRange()
+    static SoundManager Sound()
     {
-        SoundManager sound = Build<SoundManager>((go, s) =>
+        return SoundManager.instance ?? Build<SoundManager>((go, s) =>
         {
             s.sfxSource = go.AddComponent<AudioSource>();
             s.sfxSource2 = new GameObject("Second").AddComponent<AudioSource>();
         });
+    }
+
+    [Fact]
+    public void SoundsAlternateSourcesAndRandomizedOnesUseTheFirstAtAPitchInRange()
+    {
+        SoundManager sound = Sound();
         TextWriter console = Console.Out;
         StringWriter captured = new StringWriter();
         Console.SetOut(captured);
         try
         {
-            SoundManager.instance.RandomizeSFX(new AudioClip { name = "a" }, new AudioClip { name = "b" });
+            sound.RandomizeSFX(new AudioClip { name = "a" }, new AudioClip { name = "b" });
             Assert.InRange(sound.sfxSource.pitch, 0.95f, 1.05f);
-            SoundManager.instance.PlaySingle(new AudioClip { name = "first" });
-            SoundManager.instance.PlaySingle(new AudioClip { name = "second" });
+            sound.PlaySingle(new AudioClip { name = "first" });
+            sound.PlaySingle(new AudioClip { name = "second" });
         }
         finally
         {
             Console.SetOut(console);
         }
-        Assert.Matches("^sound: [ab] on SoundManager\nsound: first on Second\nsound: second on SoundManager\n$", captured.ToString().Replace("\r", ""));
+        Assert.Matches("^sound: [ab] on SoundManager\nsound: first on (Second|SoundManager)\nsound: second on (?!\\1)(Second|SoundManager)\n$", captured.ToString().Replace("\r", ""));
         Assert.Equal(1f, sound.sfxSource.pitch);
+        Assert.Equal(1f, sound.sfxSource2.pitch);
     }
 
     [Fact]
     public void UndoEffectIsOnOnlyDuringAnUndoAndPlaysTheUndoSound()
     {
-        SoundManager sound = SoundManager.instance ?? Build<SoundManager>((go, s) =>
-        {
-            s.sfxSource = go.AddComponent<AudioSource>();
-            s.sfxSource2 = new GameObject("Second").AddComponent<AudioSource>();
-        });
+        SoundManager sound = Sound();
         ParticlePlexus effect = null;
         Build<ActivateOnUndo>((go, a) =>
         {
