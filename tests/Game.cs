@@ -8,6 +8,21 @@ using System.Linq;
 /// </summary>
 public static class Game
 {
+    /// <summary>
+    /// A board whose move from column 3 to 2 clears a chain of two, and whose D run clears alone.
+    /// </summary>
+    public static readonly string[] Chain = { "B......", "BB....D", "AA.ADDC", "CDCDCDC", "DCDCDCD", "CDCDCDC" };
+
+    /// <summary>
+    /// A full board of alternating colours: every move ends the game.
+    /// </summary>
+    public static readonly string[] Full = Enumerable.Range(0, 13).Select(r => string.Concat(Enumerable.Range(0, 7).Select(x => (x + r) % 2 == 0 ? 'A' : 'B'))).ToArray();
+
+    /// <summary>
+    /// From a first start to a game on level 1's seed.
+    /// </summary>
+    public static readonly string[] Level1 = { "wait 2", "click TutorialTap", "click EndTutorialYes", "levels", "click SelectLevel 1", "click RestartLevel" };
+
     public static string NewPrefs()
     {
         return Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".prefs.json");
@@ -88,5 +103,18 @@ public static class Game
             ["GameData_0"] = UnityEngine.JsonUtility.ToJson(game),
         }));
         return prefs;
+    }
+
+    /// <summary>
+    /// What each command printed, sounds included; the start's is first.
+    /// </summary>
+    public static string[] Parts(string output)
+    {
+        return output.Split("\n> ");
+    }
+
+    public static string[] Screens(string output)
+    {
+        return Parts(output).Select(LastScreen).ToArray();
     }
 }

@@ -4,18 +4,10 @@ using Xunit;
 [Collection("engine")]
 public class MenuTests
 {
-    static readonly string[] Chain = { "B......", "BB....D", "AA.ADDC", "CDCDCDC", "DCDCDCD", "CDCDCDC" };
-    static readonly string[] Full = Enumerable.Range(0, 13).Select(r => string.Concat(Enumerable.Range(0, 7).Select(x => (x + r) % 2 == 0 ? 'A' : 'B'))).ToArray();
-
-    static string[] Screens(string output)
-    {
-        return output.Split("\n> ").Select(Game.LastScreen).ToArray();
-    }
-
     [Fact]
     public void RestartAsksFailsTheLevelCelebratesAHighScoreAndStartsANewGame()
     {
-        string[] screens = Screens(Game.Play(Game.SavedGame(Chain, 10), "wait 2", "drag 3 2", "click RestartButton", "click RestartDismiss",
+        string[] screens = Game.Screens(Game.Play(Game.SavedGame(Game.Chain, 10), "wait 2", "drag 3 2", "click RestartButton", "click RestartDismiss",
             "click RestartButton", "click RestartConfirm", "wait 5", "wait 1"));
         Assert.Contains("[RestartPopup]", screens[3]);
         Assert.Contains("[HUD] Score: 12;", screens[4]);
@@ -26,7 +18,7 @@ public class MenuTests
         Assert.Contains("TotalGames: 1;", screens[7]);
         Assert.Contains("[HUD] Score: 0;", screens[8]);
         Assert.NotEqual(Game.Board(screens[2]), Game.Board(screens[8]));
-        string afterGameOver = Game.Play(Game.SavedGame(Full, 30), "wait 2", "drag 0 1", "click GameOverRestart");
+        string afterGameOver = Game.Play(Game.SavedGame(Game.Full, 30), "wait 2", "drag 0 1", "click GameOverRestart");
         Assert.DoesNotContain("RestartPopup", afterGameOver);
         Assert.Contains("TotalGames: 1;", Game.LastScreen(afterGameOver));
     }
@@ -34,8 +26,8 @@ public class MenuTests
     [Fact]
     public void TimeAttackAtAThousandShowsTheTimeOnceAGameAndNeverInTheTutorial()
     {
-        string prefs = Game.SavedGame(Chain, 10, g => g.score = 990, p => p.resetOnTimeAttack = true);
-        string[] screens = Screens(Game.Play(prefs, "wait 2", "drag 3 2", "wait 1", "wait 1", "click TimeAttackContinue",
+        string prefs = Game.SavedGame(Game.Chain, 10, g => g.score = 990, p => p.resetOnTimeAttack = true);
+        string[] screens = Game.Screens(Game.Play(prefs, "wait 2", "drag 3 2", "wait 1", "wait 1", "click TimeAttackContinue",
             "click UndoButton", "drag 3 2", "click MenuButton"));
         Assert.Contains("[HUD] Score: 990; UndoCounter: 7; Timer: 0:02;", screens[1]);
         Assert.Contains("[HUD] UndoCounter: 7; Timer: 0:04; TimeAttack: Fastest to 1000;\n[TimeAttackPopup] Time: 0:04;", screens[2]);
@@ -43,7 +35,7 @@ public class MenuTests
         Assert.Contains("[HUD] Score: 1 002; UndoCounter: 7;\n", screens[4]);
         Assert.DoesNotContain("TimeAttackPopup", screens[5] + screens[7]);
         Assert.Contains("TimeAttack: 0:04;", screens[8]);
-        string tutorial = Game.Play(Game.SavedGame(Chain, 10, g => g.score = 990, p => p.resetOnTimeAttack = true),
+        string tutorial = Game.Play(Game.SavedGame(Game.Chain, 10, g => g.score = 990, p => p.resetOnTimeAttack = true),
             "wait 2", "click MenuButton", "click Options", "click Autoplay", "wait 3");
         Assert.DoesNotContain("Fastest", tutorial);
         Assert.DoesNotContain("TimeAttackPopup", tutorial);
@@ -52,7 +44,7 @@ public class MenuTests
     [Fact]
     public void StatsTabShowsThePlayersStatsAndTheBackKeyClosesTheMenu()
     {
-        string prefs = Game.SavedGame(Chain, 10, null, p =>
+        string prefs = Game.SavedGame(Game.Chain, 10, null, p =>
         {
             p.statsData.highScore = 1234567;
             p.statsData.lastScores.AddRange(new[] { 100, 105 });
@@ -63,7 +55,7 @@ public class MenuTests
             p.statsData.totalLines = 56789;
             p.statsData.totalUndos = 3;
         });
-        string[] screens = Screens(Game.Play(prefs, "wait 2", "click MenuButton", "back"));
+        string[] screens = Game.Screens(Game.Play(prefs, "wait 2", "click MenuButton", "back"));
         Assert.Contains("[MainMenuClassicOffline] HighScore: 1 234 567; AvgScore: 102; LastScore: 105; TimeAttack: 2:05; HighestCombo: 4; " +
             "TotalTime: 1 d 1 h 0 min; TotalGames: 1 234; TotalLines: 56 789; TotalUndos: 3;", screens[2]);
         Assert.DoesNotContain("MainMenu", screens[3]);
@@ -73,7 +65,7 @@ public class MenuTests
     [Fact]
     public void OptionsSetTheMixerTheTimeAttackOptionAndStartTheDemo()
     {
-        string output = Game.Play(Game.SavedGame(Chain, 10), "wait 2", "click MenuButton", "click Options", "click Music", "click Sound",
+        string output = Game.Play(Game.SavedGame(Game.Chain, 10), "wait 2", "click MenuButton", "click Options", "click Music", "click Sound",
             "click Music", "click ResetOnTimeAttack", "click CloseMenu", "click MenuButton", "click Autoplay", "wait 3");
         string[] parts = output.Split("\n> ");
         Assert.Contains("mixer: MusicVolume -80 dB", parts[4]);
@@ -87,7 +79,7 @@ public class MenuTests
     [Fact]
     public void LevelsMenuSelectsTheCurrentLevelAndRestartsOnTheChosenOne()
     {
-        string[] screens = Screens(Game.Play(Game.SavedGame(Chain, 10), "wait 2", "levels", "click SelectLevel 3", "click RestartLevel"));
+        string[] screens = Game.Screens(Game.Play(Game.SavedGame(Game.Chain, 10), "wait 2", "levels", "click SelectLevel 3", "click RestartLevel"));
         Assert.Contains("[Frame] TopTitle: REACH infinity; MenuTitle: Levels;", screens[2]);
         Assert.Contains("[LevelsMenu] Name: Level 1; LevelScore: 4242; Star1: *; Star2: *; Selected: <; Name: Level 2; LevelScore: 4242; " +
             "Star1: *; Star2: *; Name: Level 3; LevelScore: 8484; Star1: *; Star2: *; Star3: *; Name: Level 4; LevelScore: 12726; Star1: *; " +
@@ -102,7 +94,7 @@ public class MenuTests
     [Fact]
     public void HudScoreCountsUpAndTheUndoButtonIsOffWithoutUndos()
     {
-        string[] screens = Screens(Game.Play(Game.SavedGame(Chain, 10, g => g.undosAvailable = 0), "wait 2", "drag 3 2", "wait 1", "click UndoButton"));
+        string[] screens = Game.Screens(Game.Play(Game.SavedGame(Game.Chain, 10, g => g.undosAvailable = 0), "wait 2", "drag 3 2", "wait 1", "click UndoButton"));
         Assert.Contains("[HUD] Score: 2; UndoCounter: 0;", screens[2]);
         Assert.Contains("[HUD] Score: 12; UndoCounter: 0;", screens[3]);
         Assert.Equal(Game.Board(screens[3]), Game.Board(screens[4]));

@@ -4,27 +4,10 @@ using Xunit;
 [Collection("engine")]
 public class PlayTests
 {
-    static readonly string[] Chain = { "B......", "BB....D", "AA.ADDC", "CDCDCDC", "DCDCDCD", "CDCDCDC" };
-    static readonly string[] Full = Enumerable.Range(0, 13).Select(r => string.Concat(Enumerable.Range(0, 7).Select(x => (x + r) % 2 == 0 ? 'A' : 'B'))).ToArray();
-    static readonly string[] Level1 = { "wait 2", "click TutorialTap", "click EndTutorialYes", "levels", "click SelectLevel 1", "click RestartLevel" };
-
-    static string[] Screens(string output)
-    {
-        return output.Split("\n> ").Select(Game.LastScreen).ToArray();
-    }
-
-    /// <summary>
-    /// What each command printed, sounds included; the start's is first.
-    /// </summary>
-    static string[] Parts(string output)
-    {
-        return output.Split("\n> ");
-    }
-
     [Fact]
     public void NewGameRisesWithTheFourLinesOfItsSeed()
     {
-        string board = Game.Board(Screens(Game.Play(Game.NewPrefs(), Level1)).Last());
+        string board = Game.Board(Game.Screens(Game.Play(Game.NewPrefs(), Game.Level1)).Last());
         Assert.EndsWith("|.......|\n|AABCBBB|\n|CABAAAC|\n|CBABCCC|\n|AABCACA|", board);
     }
 
@@ -46,7 +29,7 @@ public class PlayTests
     [Fact]
     public void SelectLiftsTheTopRunSlideMovesThePointerAndReleaseOverTheSourceCancels()
     {
-        string[] screens = Screens(Game.Play(Game.NewPrefs(), Level1.Concat(new[] { "press 2", "enter 3", "enter 2", "release" }).ToArray()));
+        string[] screens = Game.Screens(Game.Play(Game.NewPrefs(), Game.Level1.Concat(new[] { "press 2", "enter 3", "enter 2", "release" }).ToArray()));
         Assert.Contains("  B    \n", screens[7]);
         Assert.Contains("|AAbCBBB|", screens[7]);
         Assert.Contains("|...*...|", screens[8]);
@@ -58,8 +41,8 @@ public class PlayTests
     [Fact]
     public void MoveClearsChainsScoresByFactorAndTheFactorDecays()
     {
-        string output = Game.Play(Game.SavedGame(Chain, 10), "wait 2", "press 2", "enter 3", "release", "drag 3 2", "wait 1", "wait 5", "drag 6 5");
-        string[] screens = Screens(output), turns = output.Split("> drag");
+        string output = Game.Play(Game.SavedGame(Game.Chain, 10), "wait 2", "press 2", "enter 3", "release", "drag 3 2", "wait 1", "wait 5", "drag 6 5");
+        string[] screens = Game.Screens(output), turns = output.Split("> drag");
         Assert.Equal(Game.Board(screens[1]), Game.Board(screens[3]));
         Assert.DoesNotContain("*", screens[3]);
         Assert.Contains("sound: Match1 on Effects2\nsound: Match2 on Effects1\nsound: NextLine on Effects2\n", turns[1]);
@@ -72,8 +55,8 @@ public class PlayTests
     [Fact]
     public void UndoRevertsTheTurnAndWhiteLinesRechargeOnlyOnce()
     {
-        string output = Game.Play(Game.SavedGame(Chain, 28, g => g.undosAvailable = 3), "wait 2", "click UndoButton", "drag 3 2", "click UndoButton", "drag 3 2");
-        string[] parts = Parts(output), screens = Screens(output);
+        string output = Game.Play(Game.SavedGame(Game.Chain, 28, g => g.undosAvailable = 3), "wait 2", "click UndoButton", "drag 3 2", "click UndoButton", "drag 3 2");
+        string[] parts = Game.Parts(output), screens = Game.Screens(output);
         Assert.DoesNotContain("sound: Undo", parts[2]);
         Assert.Contains("UndoCounter: 3;", screens[2]);
         Assert.Contains("sound: WhiteLine", parts[3]);
@@ -88,25 +71,25 @@ public class PlayTests
     [Fact]
     public void GameOverBlanksTheBoardAndUndoFromThePopupRestoresIt()
     {
-        string output = Game.Play(Game.SavedGame(Full, 30), "wait 2", "drag 0 1", "click GameOverUndo");
-        string[] screens = Screens(output);
-        Assert.Contains("sound: Death", Parts(output)[2]);
+        string output = Game.Play(Game.SavedGame(Game.Full, 30), "wait 2", "drag 0 1", "click GameOverUndo");
+        string[] screens = Game.Screens(output);
+        Assert.Contains("sound: Death", Game.Parts(output)[2]);
         Assert.Contains("|#######|", screens[2]);
         Assert.Contains("[GameOverPopup]", screens[2]);
         Assert.Equal(Game.Board(screens[1]), Game.Board(screens[3]));
         Assert.DoesNotContain("GameOverPopup", screens[3]);
         Assert.Contains("UndoCounter: 6;", screens[3]);
-        Assert.Contains("[GameOverPopup]", Game.LastScreen(Game.Play(Game.SavedGame(Full, 30, g => g.undosAvailable = 0), "wait 2", "drag 0 1", "click GameOverUndo")));
+        Assert.Contains("[GameOverPopup]", Game.LastScreen(Game.Play(Game.SavedGame(Game.Full, 30, g => g.undosAvailable = 0), "wait 2", "drag 0 1", "click GameOverUndo")));
     }
 
     [Fact]
     public void DemoPlaysTheBestMoveAndATutorialGameOverStartsANewTutorialGame()
     {
-        string output = Game.Play(Game.SavedGame(Chain, 10), "wait 2", "click MenuButton", "click Options", "click Autoplay", "wait 3");
+        string output = Game.Play(Game.SavedGame(Game.Chain, 10), "wait 2", "click MenuButton", "click Options", "click Autoplay", "wait 3");
         Assert.Contains("sound: Match1 on Effects2\nsound: Match2 on Effects1\n", output);
-        output = Game.Play(Game.SavedGame(Full, 30), "wait 2", "click MenuButton", "click Options", "click Autoplay", "wait 3");
-        string[] screens = Screens(output);
-        Assert.Contains("sound: Death", Parts(output)[5]);
+        output = Game.Play(Game.SavedGame(Game.Full, 30), "wait 2", "click MenuButton", "click Options", "click Autoplay", "wait 3");
+        string[] screens = Game.Screens(output);
+        Assert.Contains("sound: Death", Game.Parts(output)[5]);
         Assert.DoesNotContain("GameOverPopup", screens[5]);
         Assert.Contains("|.......|", Game.Board(screens[5]));
     }
@@ -114,8 +97,8 @@ public class PlayTests
     [Fact]
     public void PlayTimeCountsOnlyWhileTheMenuIsClosed()
     {
-        string prefs = Game.SavedGame(Chain, 5, null, p => p.resetOnTimeAttack = true);
-        string[] screens = Screens(Game.Play(prefs, "wait 2", "click MenuButton", "wait 10", "click CloseMenu"));
+        string prefs = Game.SavedGame(Game.Chain, 5, null, p => p.resetOnTimeAttack = true);
+        string[] screens = Game.Screens(Game.Play(prefs, "wait 2", "click MenuButton", "wait 10", "click CloseMenu"));
         Assert.Contains("Timer: 0:02;", screens[1]);
         Assert.Contains("Timer: 0:02;", screens[3]);
         Assert.Contains("Timer: 0:03;", screens[4]);
