@@ -110,9 +110,9 @@ namespace UnityEngine
             if (obj == null) return;
             if (obj is GameObject go)
             {
+                go.DestroyTree();
                 go.transform.SetParent(null, false);
                 Engine.roots.Remove(go);
-                go.DestroyTree();
             }
             else if (obj is Component component)
             {

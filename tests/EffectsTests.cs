@@ -181,24 +181,25 @@ public class EffectsTests
     }
 
     [Fact]
-    public void IconFlashSweepsWhileLoopingAndParksOffTheMaskOnStop()
+    public void RestartIconSweepsFromGameOverAndParksOffTheMaskOnAFailedLevel()
     {
-        RectTransform image = null;
-        IconFlash flash = Build<IconFlash>((go, f) =>
+        RectTransform image = (RectTransform)new GameObject("Image", typeof(RectTransform)).transform;
+        image.sizeDelta = new Vector2(40, 40);
+        Build<RestartButton>((go, button) =>
         {
             ((RectTransform)go.transform).sizeDelta = new Vector2(200, 200);
-            image = (RectTransform)new GameObject("Image", typeof(RectTransform)).transform;
-            image.sizeDelta = new Vector2(40, 40);
-            Scene.Set(f, "flashImage", image);
-            Scene.Set(f, "loop", true);
+            IconFlash flash = go.AddComponent<IconFlash>();
+            Scene.Set(flash, "flashImage", image);
+            Scene.Set(flash, "loop", true);
+            Scene.Set(button, "iconFlash", flash);
         });
-        flash.Flash();
+        EventDispatcher.Raise(new GameOverEvent());
         Assert.Equal(100, image.anchoredPosition.x);
         Frames(3);
         Assert.Equal(40, image.anchoredPosition.x);
         Frames(100);
         Assert.True(image.anchoredPosition.x < 120);
-        flash.Stop();
+        EventDispatcher.Raise(new LevelFailedEvent());
         Frames(5);
         Assert.Equal(120, image.anchoredPosition.x);
     }
