@@ -199,11 +199,6 @@ namespace UnityEngine.Audio
             Console.WriteLine("mixer: {0} {1} dB", name, value);
             return true;
         }
-
-        public bool GetFloat(string name, out float value)
-        {
-            return parameters.TryGetValue(name, out value);
-        }
     }
 }
 
