@@ -71,9 +71,11 @@ public class PlayTests
     [Fact]
     public void GameOverBlanksTheBoardAndUndoFromThePopupRestoresIt()
     {
-        string output = Game.Play(Game.SavedGame(Game.Full, 30), "wait 2", "drag 0 1", "click GameOverUndo");
-        string[] screens = Game.Screens(output);
+        string output = Game.Play(Game.SavedGame(Game.Full, 30), "wait 2", "drag 0 1", "press 3", "click MenuButton", "click GameOverUndo");
+        string[] screens = Game.Screens(output).Where((s, i) => i < 3 || i > 4).ToArray();
         Assert.Contains("sound: Death", Game.Parts(output)[2]);
+        Assert.Contains("touch not delivered", Game.Parts(output)[3]);
+        Assert.Contains("nothing to click: MenuButton", Game.Parts(output)[4]);
         Assert.Contains("|#######|", screens[2]);
         Assert.Contains("[GameOverPopup]", screens[2]);
         Assert.Equal(Game.Board(screens[1]), Game.Board(screens[3]));
