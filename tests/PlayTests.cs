@@ -50,6 +50,9 @@ public class PlayTests
         Assert.Contains("Score: 12;", turns[1]);
         Assert.Contains("sound: Match1", turns[2]);
         Assert.DoesNotContain("Match2", turns[2]);
+        output = Game.Play(Game.SavedGame(Game.Chain, 10, g => { g.comboFactor = 7; g.comboTimer = 100; }), "wait 2", "drag 6 5", "wait 1");
+        Assert.Contains("sound: Match5", output);
+        Assert.Contains("Score: 21;", Game.LastScreen(output));
     }
 
     [Fact]
