@@ -48,7 +48,15 @@ public static class Program
         while ((line = Console.ReadLine()) != null)
         {
             Console.WriteLine("> " + line);
-            if (!Command(line.Split(' ', StringSplitOptions.RemoveEmptyEntries))) return;
+            try
+            {
+                if (!Command(line.Split(' ', StringSplitOptions.RemoveEmptyEntries))) return;
+            }
+            catch (Exception e)
+            {
+                // As the engine's event system, log what a touch, click or command throws and go on.
+                Debug.LogError(e.GetType().Name + ": " + e.Message);
+            }
             RunUntilIdle();
         }
         Command(new[] { "quit" });

@@ -1,6 +1,6 @@
 // Stand-ins for the engine's audio, animation, rendering and particle parts. Audio and mixers only
-// report what they are told; renderers and materials keep what is set on them; particles really
-// age and die over their lifetime.
+// report what they are told; animators end a trigger's clip with its end event; renderers and
+// materials keep what is set on them; particles really age and die over their lifetime.
 using System;
 using System.Collections.Generic;
 
@@ -21,13 +21,39 @@ namespace UnityEngine
         }
     }
 
+    /// <summary>
+    /// Records triggers and plays the clip set for one: when the clip ends, after its length in
+    /// game time (the next frame for 0), its end event calls the named method on the scripts of
+    /// this object. A trigger restarts its clip.
+    /// </summary>
     public class Animator : Behaviour
     {
         public List<string> triggers = new List<string>();
+        public Dictionary<string, (string method, float length)> clipEndEvents = new Dictionary<string, (string method, float length)>();
+        private string playing;
+        private float timeLeft;
 
         public void SetTrigger(string name)
         {
             triggers.Add(name);
+            if (clipEndEvents.TryGetValue(name, out var clip))
+            {
+                playing = name;
+                timeLeft = clip.length;
+            }
+        }
+
+        internal override void Tick(float deltaTime)
+        {
+            if (playing == null || !enabled) return;
+            timeLeft -= deltaTime;
+            if (timeLeft > 0) return;
+            string method = clipEndEvents[playing].method;
+            playing = null;
+            foreach (MonoBehaviour script in gameObject.GetComponents<MonoBehaviour>())
+            {
+                Engine.Send(script, method);
+            }
         }
     }
 

@@ -58,17 +58,17 @@ public class PlayTests
     [Fact]
     public void UndoRevertsTheTurnAndWhiteLinesRechargeOnlyOnce()
     {
-        string output = Game.Play(Game.SavedGame(Game.Chain, 28, g => g.undosAvailable = 3), "wait 2", "click UndoButton", "drag 3 2", "click UndoButton", "drag 3 2");
+        string output = Game.Play(Game.SavedGame(Game.Chain, 28, g => g.undosAvailable = 3), "wait 2", "click UndoButton", "drag 3 2", "wait 1", "click UndoButton", "wait 1", "drag 3 2");
         string[] parts = Game.Parts(output), screens = Game.Screens(output);
         Assert.DoesNotContain("sound: Undo", parts[2]);
         Assert.Contains("UndoCounter: 3;", screens[2]);
         Assert.Contains("sound: WhiteLine", parts[3]);
-        Assert.Contains("UndoCounter: 4;", screens[3]);
-        Assert.Contains("sound: Undo", parts[4]);
-        Assert.Equal(Game.Board(screens[1]), Game.Board(screens[4]));
-        Assert.Contains("Score: 0; UndoCounter: 5;", screens[4]);
-        Assert.Contains("sound: WhiteLine", parts[5]);
-        Assert.Contains("UndoCounter: 5;", screens[5]);
+        Assert.Contains("UndoCounter: 7;", screens[4]);
+        Assert.Contains("sound: Undo", parts[5]);
+        Assert.Equal(Game.Board(screens[1]), Game.Board(screens[6]));
+        Assert.Contains("Score: 0; UndoCounter: 6;", screens[6]);
+        Assert.Contains("sound: WhiteLine", parts[7]);
+        Assert.Contains("UndoCounter: 6;", screens[7]);
     }
 
     [Fact]
