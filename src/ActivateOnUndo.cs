@@ -13,10 +13,19 @@ public class ActivateOnUndo : MonoBehaviour
 	[SerializeField]
 	private AudioClip undoSfx;
 
+    private IEventHandler<UndoStartEvent> undoStartEventHandler;
+    private IEventHandler<UndoFinishEvent> undoFinishEventHandler;
+
     void Awake()
     {
-        EventDispatcher.RegisterEventHandler<UndoStartEvent>(HandleExecuteUndoStartEvent);
-        EventDispatcher.RegisterEventHandler<UndoFinishEvent>(HandleExecuteUndoFinishEvent);
+        undoStartEventHandler = EventDispatcher.RegisterEventHandler<UndoStartEvent>(HandleExecuteUndoStartEvent);
+        undoFinishEventHandler = EventDispatcher.RegisterEventHandler<UndoFinishEvent>(HandleExecuteUndoFinishEvent);
+    }
+
+    void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(undoStartEventHandler);
+        EventDispatcher.UnregisterEventHandler(undoFinishEventHandler);
     }
 
     void HandleExecuteUndoStartEvent(UndoStartEvent evt)

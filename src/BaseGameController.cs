@@ -19,13 +19,16 @@ public class BaseGameController : MonoBehaviour
     protected AudioClip music;
 
 
+    private IEventHandler<PressRestartButtonEvent> restartEventHandler;
+    private IEventHandler<LevelFailedEvent> levelFailedEventHandler;
+
     protected virtual void Awake()
     {
-        EventDispatcher.RegisterEventHandler<PressRestartButtonEvent>(HandleRestartEvent);
+        restartEventHandler = EventDispatcher.RegisterEventHandler<PressRestartButtonEvent>(HandleRestartEvent);
 
         // Failure handling runs as a coroutine so subclasses can wait and sequence before the new
         // game starts.
-        EventDispatcher.RegisterEventHandler<LevelFailedEvent>(
+        levelFailedEventHandler = EventDispatcher.RegisterEventHandler<LevelFailedEvent>(
             (evt) => StartCoroutine(HandleLevelFailedEvent()));
 
         // Only one touch is tracked, and the frame rate is capped at 30.
@@ -46,6 +49,11 @@ public class BaseGameController : MonoBehaviour
 
         //Retrieve device culture
         Localization.Culture = CultureUtils.GetDeviceCulture(defaultCultureResolver);
+    }
+    protected virtual void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(restartEventHandler);
+        EventDispatcher.UnregisterEventHandler(levelFailedEventHandler);
     }
     protected virtual IEnumerator Start()
     {

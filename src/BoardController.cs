@@ -43,6 +43,13 @@ public class BoardController : MonoBehaviour
     private Stack<GameCommand> allCommands = new Stack<GameCommand>();
 
     private BoardLogic boardLogic;
+    private IEventHandler<StaticDataLoadedEvent> staticDataLoadedEventHandler;
+    private IEventHandler<GameDataLoadedEvent> gameDataLoadedEventHandler;
+    private IEventHandler<LevelFailedEvent> levelFailedEventHandler;
+    private IEventHandler<ColumnSelectedEvent> columnSelectedEventHandler;
+    private IEventHandler<ColumnSlideEvent> columnSlideEventHandler;
+    private IEventHandler<ColumnDropEvent> columnDropEventHandler;
+    private IEventHandler<PressUndoButtonEvent> pressUndoButtonEventHandler;
 
     public bool IsExecutingCommands
     {
@@ -74,21 +81,32 @@ public class BoardController : MonoBehaviour
         Instance = this;
         boardLogic = new BoardLogic();
 
-        EventDispatcher.RegisterEventHandler<StaticDataLoadedEvent>(HandleStaticDataLoadedEvent);
-        EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
+        staticDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<StaticDataLoadedEvent>(HandleStaticDataLoadedEvent);
+        gameDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
         // Stops every coroutine on this board, including the combo and play-time loops, until the
         // next game data load restarts them.
-        EventDispatcher.RegisterEventHandler<LevelFailedEvent>((evt) => 
+        levelFailedEventHandler = EventDispatcher.RegisterEventHandler<LevelFailedEvent>((evt) => 
         {
             StopAllCoroutines();
         });
-        EventDispatcher.RegisterEventHandler<ColumnSelectedEvent>(HandleColumnSelectedEvent);
-        EventDispatcher.RegisterEventHandler<ColumnSlideEvent>(HandleColumnSlideEvent);
-        EventDispatcher.RegisterEventHandler<ColumnDropEvent>(HandleColumnDropEvent);
-        EventDispatcher.RegisterEventHandler<PressUndoButtonEvent>((evt) =>
+        columnSelectedEventHandler = EventDispatcher.RegisterEventHandler<ColumnSelectedEvent>(HandleColumnSelectedEvent);
+        columnSlideEventHandler = EventDispatcher.RegisterEventHandler<ColumnSlideEvent>(HandleColumnSlideEvent);
+        columnDropEventHandler = EventDispatcher.RegisterEventHandler<ColumnDropEvent>(HandleColumnDropEvent);
+        pressUndoButtonEventHandler = EventDispatcher.RegisterEventHandler<PressUndoButtonEvent>((evt) =>
         {
             StartCoroutine(ProcessUndo());
         });
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(staticDataLoadedEventHandler);
+        EventDispatcher.UnregisterEventHandler(gameDataLoadedEventHandler);
+        EventDispatcher.UnregisterEventHandler(levelFailedEventHandler);
+        EventDispatcher.UnregisterEventHandler(columnSelectedEventHandler);
+        EventDispatcher.UnregisterEventHandler(columnSlideEventHandler);
+        EventDispatcher.UnregisterEventHandler(columnDropEventHandler);
+        EventDispatcher.UnregisterEventHandler(pressUndoButtonEventHandler);
     }
 
     /// <summary>

@@ -29,6 +29,8 @@ public class BoardInputAI : MonoBehaviour
     private int sourceColumn;
     private int destColumn;
     [SerializeField] private float gridSize = 556;
+    private IEventHandler<InputBlockEvent> inputBlockEventHandler;
+    private IEventHandler<TutorialEvent> tutorialEventHandler;
 
     private void Awake()
     {
@@ -38,8 +40,14 @@ public class BoardInputAI : MonoBehaviour
 
         // Play waits for this flag to clear before the next turn, so the next move is computed
         // from a settled grid.
-        EventDispatcher.RegisterEventHandler<InputBlockEvent>((evt) => isInputBlocked = evt.block);
-        EventDispatcher.RegisterEventHandler<TutorialEvent>(HandleTutorialEvent);
+        inputBlockEventHandler = EventDispatcher.RegisterEventHandler<InputBlockEvent>((evt) => isInputBlocked = evt.block);
+        tutorialEventHandler = EventDispatcher.RegisterEventHandler<TutorialEvent>(HandleTutorialEvent);
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(inputBlockEventHandler);
+        EventDispatcher.UnregisterEventHandler(tutorialEventHandler);
     }
 
     private void HandleTutorialEvent(TutorialEvent evt)

@@ -10,10 +10,12 @@ public class BoardInputTouch: MonoBehaviour
     [SerializeField] private GraphicRaycaster graphicRaycaster;
     [SerializeField] private GameObject touchZone;
     [SerializeField] private ColumnInput columnInput;
+    private IEventHandler<StaticDataLoadedEvent> staticDataLoadedEventHandler;
+    private IEventHandler<InputBlockEvent> inputBlockEventHandler;
 
     private void Awake()
     {
-        EventDispatcher.RegisterEventHandler<StaticDataLoadedEvent>(HandleStaticDataLoadedEvent);
+        staticDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<StaticDataLoadedEvent>(HandleStaticDataLoadedEvent);
     }
 
     /// <summary>
@@ -31,7 +33,13 @@ public class BoardInputTouch: MonoBehaviour
         }
 
         // Turning off the raycaster silences every column's pointer events at once.
-        EventDispatcher.RegisterEventHandler<InputBlockEvent>(HandleInputBlockEvent);
+        inputBlockEventHandler = EventDispatcher.RegisterEventHandler<InputBlockEvent>(HandleInputBlockEvent);
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(staticDataLoadedEventHandler);
+        EventDispatcher.UnregisterEventHandler(inputBlockEventHandler);
     }
 
     private void HandleInputBlockEvent(InputBlockEvent evt)

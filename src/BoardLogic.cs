@@ -45,7 +45,7 @@ public class BoardLogic
     public NewLineCommand PerformNewLine(int line)
     {
         List<int> typeColumn = levelMap.GetLine(line);
-        List<Tile> newTiles = new List<Tile>(typeColumn.Count);
+        List<Tile> newTiles = new List<Tile>(DataCenter.StaticData.BoardWidth);
 
         if (typeColumn != null)
         {

@@ -8,12 +8,21 @@ using FENRANO.Localization;
 /// </summary>
 public class ClassicOnlineGameController : BaseGameController
 {
+    private IEventHandler<ScoreUpdateEvent> scoreUpdateEventHandler;
+    private IEventHandler<TutorialEvent> tutorialEventHandler;
+
     protected override void Awake()
     {
         base.Awake();
 
-        EventDispatcher.RegisterEventHandler<ScoreUpdateEvent>(HandleScoreUpdateEvent);
-        EventDispatcher.RegisterEventHandler<TutorialEvent>(HandleTutorialEvent);
+        scoreUpdateEventHandler = EventDispatcher.RegisterEventHandler<ScoreUpdateEvent>(HandleScoreUpdateEvent);
+        tutorialEventHandler = EventDispatcher.RegisterEventHandler<TutorialEvent>(HandleTutorialEvent);
+    }
+    protected override void OnDestroy()
+    {
+        base.OnDestroy();
+        EventDispatcher.UnregisterEventHandler(scoreUpdateEventHandler);
+        EventDispatcher.UnregisterEventHandler(tutorialEventHandler);
     }
     protected override IEnumerator Start()
     {

@@ -6,10 +6,19 @@ public class ComboVFX : MonoBehaviour
     public ParticlePlexus slowParticles;
     public ParticlePlexus fastParticles;
 
+    private IEventHandler<GameDataLoadedEvent> gameDataLoadedEventHandler;
+    private IEventHandler<ComboFactorUpdateEvent> comboFactorUpdateEventHandler;
+
     public void Awake()
     {
-        EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
-        EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboCommand);
+        gameDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
+        comboFactorUpdateEventHandler = EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboCommand);
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(gameDataLoadedEventHandler);
+        EventDispatcher.UnregisterEventHandler(comboFactorUpdateEventHandler);
     }
 
     private void HandleGameDataLoadedEvent(GameDataLoadedEvent evt)

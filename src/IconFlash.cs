@@ -27,8 +27,8 @@ public class IconFlash : MonoBehaviour
     
     private IEnumerator DoFlash()
     {
-        // With loop false the coroutine ends at once and no sweep plays.
-        while (loop)
+        // With loop false one sweep plays.
+        do
         {
             flashImage.anchoredPosition = new Vector2(scrollRadius, 0);
             while (flashImage.anchoredPosition.x > -scrollRadius)
@@ -40,6 +40,7 @@ public class IconFlash : MonoBehaviour
 
             yield return new WaitForSeconds(loopIntervalTime);
         }
+        while (loop);
     }
 
     public void Stop()

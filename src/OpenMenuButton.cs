@@ -6,13 +6,20 @@ public class OpenMenuButton : MonoBehaviour
 {
     [SerializeField] private Button button;
 
+    private IEventHandler<InputBlockEvent> inputBlockEventHandler;
+
     private void Awake()
     {
-        EventDispatcher.RegisterEventHandler<InputBlockEvent>(evt =>
+        inputBlockEventHandler = EventDispatcher.RegisterEventHandler<InputBlockEvent>(evt =>
         {
             // Disabled while input is blocked, re-enabled when the block lifts.
             button.interactable = !evt.block;
         });
+    }
+    
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(inputBlockEventHandler);
     }
     
     public void OpenMenu()

@@ -6,24 +6,35 @@ public class RestartButton : MonoBehaviour
 {
     [SerializeField] private IconFlash iconFlash;
 
+    private IEventHandler<GameOverEvent> gameOverEventHandler;
+    private IEventHandler<UndoStartEvent> undoStartEventHandler;
+    private IEventHandler<LevelFailedEvent> levelFailedEventHandler;
+
     private void Awake()
     {
         // Game over starts the sweep; undo starting or the level failing stops it and parks the
         // flash off-mask.
-        EventDispatcher.RegisterEventHandler<GameOverEvent>(evt =>
+        gameOverEventHandler = EventDispatcher.RegisterEventHandler<GameOverEvent>(evt =>
         {
             iconFlash.Flash();
         });
         
-        EventDispatcher.RegisterEventHandler<UndoStartEvent>(evt =>
+        undoStartEventHandler = EventDispatcher.RegisterEventHandler<UndoStartEvent>(evt =>
         {
             iconFlash.Stop();
         });
         
-        EventDispatcher.RegisterEventHandler<LevelFailedEvent>(evt =>
+        levelFailedEventHandler = EventDispatcher.RegisterEventHandler<LevelFailedEvent>(evt =>
         {
             iconFlash.Stop();
         });
+    }
+    
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(gameOverEventHandler);
+        EventDispatcher.UnregisterEventHandler(undoStartEventHandler);
+        EventDispatcher.UnregisterEventHandler(levelFailedEventHandler);
     }
     
     public void Use()

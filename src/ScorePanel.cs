@@ -11,15 +11,19 @@ public class ScorePanel : MonoBehaviour {
 
     private int currentScore;
     private NumberFormatInfo nfi;
+    private IEventHandler<GameDataLoadedEvent> gameDataLoadedEventHandler;
+    private IEventHandler<ComboFactorUpdateEvent> comboFactorUpdateEventHandler;
+    private IEventHandler<ScoreAccumulateEvent> scoreAccumulateEventHandler;
+    private IEventHandler<ScoreUpdateEvent> scoreUpdateEventHandler;
     
     public float scoreUpdateTime = 1f;
     
     public void Awake()
     {
-        EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
-        EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboCommand);
-        EventDispatcher.RegisterEventHandler<ScoreAccumulateEvent>(HandleScoreAccumulateEvent);
-        EventDispatcher.RegisterEventHandler<ScoreUpdateEvent>(HandleScoreUpdateEvent);
+        gameDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
+        comboFactorUpdateEventHandler = EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboCommand);
+        scoreAccumulateEventHandler = EventDispatcher.RegisterEventHandler<ScoreAccumulateEvent>(HandleScoreAccumulateEvent);
+        scoreUpdateEventHandler = EventDispatcher.RegisterEventHandler<ScoreUpdateEvent>(HandleScoreUpdateEvent);
         
         comboText.gameObject.SetActive(false);
 
@@ -27,6 +31,14 @@ public class ScorePanel : MonoBehaviour {
         // shows as "1 234 567".
         nfi = (NumberFormatInfo)CultureInfo.InvariantCulture.NumberFormat.Clone();
         nfi.NumberGroupSeparator = " ";
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(gameDataLoadedEventHandler);
+        EventDispatcher.UnregisterEventHandler(comboFactorUpdateEventHandler);
+        EventDispatcher.UnregisterEventHandler(scoreAccumulateEventHandler);
+        EventDispatcher.UnregisterEventHandler(scoreUpdateEventHandler);
     }
 
     private void OnEnable()
@@ -42,7 +54,7 @@ public class ScorePanel : MonoBehaviour {
 
     private void HandleGameDataLoadedEvent(GameDataLoadedEvent evt)
     {
-        comboText.text = $"x{DataCenter.GameData.comboFactor}";
+        comboText.text = $"{DataCenter.GameData.comboFactor}x";
         currentScore = DataCenter.GameData.score;
         scoreText.text = currentScore.ToString("N0", nfi);
         scoreAccumulatorText.gameObject.SetActive(false);

@@ -16,6 +16,8 @@ public class SoundManager : MonoBehaviour
 
     public static SoundManager instance = null;
     private bool alternateSources;
+    private IEventHandler<PlayerDataLoadedEvent> playerDataLoadedEventHandler;
+    private IEventHandler<SoundDataModifiedEvent> soundDataModifiedEventHandler;
     public float lowPitchRange = .95f;
     public float highPitchRange = 1.05f;
 
@@ -31,8 +33,14 @@ public class SoundManager : MonoBehaviour
         }
         
         // Mixer volume follows PlayerData when it loads and on every sound setting change.
-        EventDispatcher.RegisterEventHandler<PlayerDataLoadedEvent>(HandlePlayerDataLoadedEvent);
-        EventDispatcher.RegisterEventHandler<SoundDataModifiedEvent>(HandleSoundDataModifiedEvent);
+        playerDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<PlayerDataLoadedEvent>(HandlePlayerDataLoadedEvent);
+        soundDataModifiedEventHandler = EventDispatcher.RegisterEventHandler<SoundDataModifiedEvent>(HandleSoundDataModifiedEvent);
+    }
+
+    void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(playerDataLoadedEventHandler);
+        EventDispatcher.UnregisterEventHandler(soundDataModifiedEventHandler);
     }
 
     void HandlePlayerDataLoadedEvent(PlayerDataLoadedEvent evt)

@@ -11,13 +11,15 @@ public class StatsController : MonoBehaviour
     private IEventHandler<EndOfTurnEvent> endOfTurnEventHandler;
     private IEventHandler<LevelFailedEvent> levelFailedEventHandler;
     private IEventHandler<TimeAttackEvent> timeAttackEventHandler;
+    private IEventHandler<TutorialEvent> tutorialEventHandler;
+    private IEventHandler<UndoStartEvent> undoStartEventHandler;
 
     private void Awake()
     {
-        EventDispatcher.RegisterEventHandler<TutorialEvent>(HandleTutorialEvent);
+        tutorialEventHandler = EventDispatcher.RegisterEventHandler<TutorialEvent>(HandleTutorialEvent);
         // Tutorial and undo handlers stay registered throughout, so undo is counted during the
         // demo too.
-        EventDispatcher.RegisterEventHandler<UndoStartEvent>(HandleUndoEvent);
+        undoStartEventHandler = EventDispatcher.RegisterEventHandler<UndoStartEvent>(HandleUndoEvent);
 
         // Kept in fields so the same instances can be passed to UnregisterEventHandler and
         // registered again.
@@ -28,6 +30,15 @@ public class StatsController : MonoBehaviour
         EventDispatcher.RegisterEventHandler(endOfTurnEventHandler);
         EventDispatcher.RegisterEventHandler(levelFailedEventHandler);
         EventDispatcher.RegisterEventHandler(timeAttackEventHandler);
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(tutorialEventHandler);
+        EventDispatcher.UnregisterEventHandler(undoStartEventHandler);
+        EventDispatcher.UnregisterEventHandler(endOfTurnEventHandler);
+        EventDispatcher.UnregisterEventHandler(levelFailedEventHandler);
+        EventDispatcher.UnregisterEventHandler(timeAttackEventHandler);
     }
 
     private void HandleTutorialEvent(TutorialEvent evt)

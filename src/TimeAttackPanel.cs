@@ -9,12 +9,19 @@ public class TimeAttackPanel : MonoBehaviour
     [SerializeField] private Text timeAttackText;
     [SerializeField] private GameObject scorePanel;
     
+    private IEventHandler<TimeAttackEvent> timeAttackEventHandler;
+
     private void Awake()
     {
-        EventDispatcher.RegisterEventHandler<TimeAttackEvent>(evt =>
+        timeAttackEventHandler = EventDispatcher.RegisterEventHandler<TimeAttackEvent>(evt =>
         {
             StartCoroutine(HandleTimeAttackEvent());
         });
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(timeAttackEventHandler);
     }
 
     private IEnumerator HandleTimeAttackEvent()

@@ -8,10 +8,17 @@ public class TimeAttackTimer : MonoBehaviour
 {
     [SerializeField] private Text timer;
         
+    private IEventHandler<GameDataLoadedEvent> gameDataLoadedEventHandler;
+
     private void Awake()
     {
         timer.enabled = false;
-        EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
+        gameDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(gameDataLoadedEventHandler);
     }
 
     /// <summary>

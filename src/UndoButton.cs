@@ -19,33 +19,48 @@ public class UndoButton : MonoBehaviour
     private int currentUndoAmount;
     private bool hasRecharged;
     
+    private IEventHandler<GameDataLoadedEvent> gameDataLoadedEventHandler;
+    private IEventHandler<UndoCountUpdateEvent> undoCountUpdateEventHandler;
+    private IEventHandler<GameOverEvent> gameOverEventHandler;
+    private IEventHandler<UndoStartEvent> undoStartEventHandler;
+    private IEventHandler<LevelFailedEvent> levelFailedEventHandler;
+
     private void Awake()
     {
-        EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(evt =>
+        gameDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(evt =>
         {
             // Loading a game sets the counter directly, without the recharge animation.
             Refresh(false);
         });
         
-        EventDispatcher.RegisterEventHandler<UndoCountUpdateEvent>(evt =>
+        undoCountUpdateEventHandler = EventDispatcher.RegisterEventHandler<UndoCountUpdateEvent>(evt =>
         {
             Refresh(true);
         });
         
-        EventDispatcher.RegisterEventHandler<GameOverEvent>(evt =>
+        gameOverEventHandler = EventDispatcher.RegisterEventHandler<GameOverEvent>(evt =>
         {
             iconFlash.Flash();
         });
         
-        EventDispatcher.RegisterEventHandler<UndoStartEvent>(evt =>
+        undoStartEventHandler = EventDispatcher.RegisterEventHandler<UndoStartEvent>(evt =>
         {
             iconFlash.Stop();
         });
         
-        EventDispatcher.RegisterEventHandler<LevelFailedEvent>(evt =>
+        levelFailedEventHandler = EventDispatcher.RegisterEventHandler<LevelFailedEvent>(evt =>
         {
             iconFlash.Stop();
         });
+    }
+
+    private void OnDestroy()
+    {
+        EventDispatcher.UnregisterEventHandler(gameDataLoadedEventHandler);
+        EventDispatcher.UnregisterEventHandler(undoCountUpdateEventHandler);
+        EventDispatcher.UnregisterEventHandler(gameOverEventHandler);
+        EventDispatcher.UnregisterEventHandler(undoStartEventHandler);
+        EventDispatcher.UnregisterEventHandler(levelFailedEventHandler);
     }
 
     /// <summary>

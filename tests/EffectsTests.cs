@@ -76,7 +76,7 @@ public class EffectsTests
     {
         SoundManager sound = Sound();
         ParticlePlexus effect = null;
-        Build<ActivateOnUndo>((go, a) =>
+        ActivateOnUndo activate = Build<ActivateOnUndo>((go, a) =>
         {
             effect = go.AddComponent<ParticlePlexus>();
             effect.enabled = false;
@@ -88,6 +88,20 @@ public class EffectsTests
         Assert.Contains("Undo", new[] { sound.sfxSource.clip.name, sound.sfxSource2.clip.name });
         EventDispatcher.Raise(new UndoFinishEvent());
         Assert.False(effect.enabled);
+        UnityEngine.Object.Destroy(activate.gameObject);
+        sound.sfxSource.clip = sound.sfxSource2.clip = null;
+        EventDispatcher.Raise(new UndoStartEvent());
+        Assert.Null(sound.sfxSource.clip ?? sound.sfxSource2.clip);
+    }
+
+    [Fact]
+    public void DestroyedGameControllerNoLongerAnswersRestart()
+    {
+        ClassicOnlineGameController controller = Build<ClassicOnlineGameController>((go, c) =>
+            Scene.Set(c, "loc", new TextAsset(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "loc.tsv")))));
+        UnityEngine.Object.Destroy(controller.gameObject);
+        Application.targetFrameRate = -1;
+        EventDispatcher.Raise(new PressRestartButtonEvent());
     }
 
     [Fact]
@@ -185,10 +199,11 @@ public class EffectsTests
     {
         RectTransform image = (RectTransform)new GameObject("Image", typeof(RectTransform)).transform;
         image.sizeDelta = new Vector2(40, 40);
+        IconFlash flash = null;
         Build<RestartButton>((go, button) =>
         {
             ((RectTransform)go.transform).sizeDelta = new Vector2(200, 200);
-            IconFlash flash = go.AddComponent<IconFlash>();
+            flash = go.AddComponent<IconFlash>();
             Scene.Set(flash, "flashImage", image);
             Scene.Set(flash, "loop", true);
             Scene.Set(button, "iconFlash", flash);
@@ -202,6 +217,10 @@ public class EffectsTests
         EventDispatcher.Raise(new LevelFailedEvent());
         Frames(5);
         Assert.Equal(120, image.anchoredPosition.x);
+        Scene.Set(flash, "loop", false);
+        EventDispatcher.Raise(new GameOverEvent());
+        Frames(100);
+        Assert.Equal(-120, image.anchoredPosition.x);
     }
 
     [Fact]
