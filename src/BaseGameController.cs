@@ -58,7 +58,7 @@ public class BaseGameController : MonoBehaviour
     protected virtual IEnumerator Start()
     {
         //Select appropriate scene shape
-        float ratio = (float)Screen.height / (float)Screen.width;
+        float ratio = (float)Screen.height / Screen.width;
         // The ratio is height over width. 1080x2340 gives 2.17 and picks Ratio2.2, 1080x2040 gives
         // 1.89 and picks Ratio2, and 1080x1920 gives 1.78 and picks Ratio1.8. Exactly 2.0 picks
         // Ratio2.

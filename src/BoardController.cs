@@ -433,7 +433,7 @@ public class BoardController : MonoBehaviour
         // Commands are pushed in order: Move, then (Remove, Gravity) per combo, then Score, then
         // NewLine. ProcessUndo pops them back down to the Move.
         MoveCommand moveCommand = boardLogic.PerformMove(source, dest);
-        allCommands.Push(moveCommand as GameCommand);
+        allCommands.Push(moveCommand);
 
         yield return HandleMoveCommand(moveCommand);
 

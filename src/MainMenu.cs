@@ -17,7 +17,7 @@ public class MainMenu : Menu<MainMenu>
     /// The board is paused while the menu is open and unpaused in CloseSequence. Stats are handed
     /// over before the panels show.
     /// </summary>
-    public override System.Collections.IEnumerator OpenSequence()
+    public override IEnumerator OpenSequence()
     {
         BoardController.Instance.IsPaused = true;
         statsPanel.StatsData = DataCenter.PlayerData.statsData;
@@ -28,7 +28,7 @@ public class MainMenu : Menu<MainMenu>
 
         return base.OpenSequence();
     }
-    public override System.Collections.IEnumerator CloseSequence()
+    public override IEnumerator CloseSequence()
     {
         BoardController.Instance.IsPaused = false;
         return base.CloseSequence();

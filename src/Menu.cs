@@ -84,7 +84,7 @@ public abstract class Menu<T> : Menu where T : Menu<T>
             return;
 
         Instance.isOpen = false;
-        MenuManager.Instance.CloseMenu((Menu)Instance);
+        MenuManager.Instance.CloseMenu(Instance);
     }
 
     public override IEnumerator OpenSequence()
