@@ -95,8 +95,6 @@ public class LevelData
 
     void ResetRNG(int lineNumber)
     {
-        float num = 0;
-
         // Going back or repeating a line restarts from the seed.
         if (lastGeneratedLine >= lineNumber)
         {
@@ -108,7 +106,7 @@ public class LevelData
         {
             for (int c = 0; c < width; c++)
             {
-                num = Random.value;
+                _ = Random.value;
             }
             lastGeneratedLine++;
         }

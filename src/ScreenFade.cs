@@ -22,9 +22,7 @@ public class ScreenFade : MonoBehaviour
  
             float currentOffset = easingCurve.Evaluate(currentTimeline / duration);
  
-            float _sLerp = Mathf.Lerp(a, b, currentOffset);
- 
-            maskFadeOut.gameObject.GetComponent<CanvasGroup>().alpha = _sLerp;
+            maskFadeOut.gameObject.GetComponent<CanvasGroup>().alpha = Mathf.Lerp(a, b, currentOffset);
  
             yield return new WaitForEndOfFrame();
         }
