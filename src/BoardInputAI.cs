@@ -193,13 +193,13 @@ public class BoardInputAI : MonoBehaviour
                 // saved grid.
                 boardLogic.SetGrid(new Grid(DataCenter.GameData.grid));
 
-                int averageCombo = ProcessTurn(sc, dc);
+                int score = ProcessTurn(sc, dc);
 
-                if (averageCombo > maxScore)
+                if (score > maxScore)
                 {
                     sourceColumn = sc;
                     destColumn = dc;
-                    maxScore = averageCombo;
+                    maxScore = score;
                 }
             }
         }
@@ -250,7 +250,7 @@ public class BoardInputAI : MonoBehaviour
         MoveCommand moveCommand = boardLogic.PerformMove(source, dest);
 
         int totalCombos = 0;
-        int finalGridSize = 0;
+        int removedTilesCount = 0;
 
         List<Tile> tilesToCheck = moveCommand.movedTiles;
         while (tilesToCheck.Count > 0)
@@ -260,9 +260,9 @@ public class BoardInputAI : MonoBehaviour
 
             tilesToCheck = gravityCommand.updatedTiles;
 
-            finalGridSize += removeCommand.tiles.Count;
+            removedTilesCount += removeCommand.tiles.Count;
             totalCombos++;
         }
-        return totalCombos * finalGridSize;
+        return totalCombos * removedTilesCount;
     }
 }

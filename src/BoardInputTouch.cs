@@ -58,12 +58,12 @@ public class BoardInputTouch: MonoBehaviour
         return evt.IsColumnSelected;
     }
 
-    public void OnSlide(int currentColumn, int ColNumber)
+    public void OnSlide(int currentColumn, int destColumn)
     {
         // Enter events also fire while hovering, so slides are only reported during a drag.
         if (ColumnInput.Dragging)
         {
-            EventDispatcher.Raise(new ColumnSlideEvent(currentColumn, ColNumber));
+            EventDispatcher.Raise(new ColumnSlideEvent(currentColumn, destColumn));
         }
     }
 

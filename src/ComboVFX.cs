@@ -12,7 +12,7 @@ public class ComboVFX : MonoBehaviour
     public void Awake()
     {
         gameDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
-        comboFactorUpdateEventHandler = EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboCommand);
+        comboFactorUpdateEventHandler = EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboFactorUpdateEvent);
     }
 
     private void OnDestroy()
@@ -24,10 +24,10 @@ public class ComboVFX : MonoBehaviour
     private void HandleGameDataLoadedEvent(GameDataLoadedEvent evt)
     {
         // Null is accepted because the handler reads only DataCenter, never the event.
-        HandleComboCommand(null);
+        HandleComboFactorUpdateEvent(null);
     }
     
-    private void HandleComboCommand(ComboFactorUpdateEvent evt)
+    private void HandleComboFactorUpdateEvent(ComboFactorUpdateEvent evt)
     {
         // Combo factor 1 or less gives zero lines; each step above adds 3 slow and 4 fast lines,
         // capped at factor 11 (30 and 40).

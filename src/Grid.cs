@@ -60,24 +60,24 @@ public class Grid
     public int MaxHeight(int column)
     {
         // -1 for an empty column, so MaxHeight + 1 gives row 0.
-        int score = -1;
+        int maxRow = -1;
         for (int y = 0; y < height; ++y)
         {
             if (this[column, y] != null)
-                score = y;
+                maxRow = y;
         }
-        return score;
+        return maxRow;
     }
 
     public int MaxHeight()
     {
-        int score = -1;
+        int maxRow = -1;
         for (int x = 0; x < width; x++)
         {
-            if (MaxHeight(x) > score)
-                score = MaxHeight(x);
+            if (MaxHeight(x) > maxRow)
+                maxRow = MaxHeight(x);
         }
-        return score;
+        return maxRow;
     }
 
     public List<Tile> GetAllTiles()

@@ -21,7 +21,7 @@ public class ScorePanel : MonoBehaviour {
     public void Awake()
     {
         gameDataLoadedEventHandler = EventDispatcher.RegisterEventHandler<GameDataLoadedEvent>(HandleGameDataLoadedEvent);
-        comboFactorUpdateEventHandler = EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboCommand);
+        comboFactorUpdateEventHandler = EventDispatcher.RegisterEventHandler<ComboFactorUpdateEvent>(HandleComboFactorUpdateEvent);
         scoreAccumulateEventHandler = EventDispatcher.RegisterEventHandler<ScoreAccumulateEvent>(HandleScoreAccumulateEvent);
         scoreUpdateEventHandler = EventDispatcher.RegisterEventHandler<ScoreUpdateEvent>(HandleScoreUpdateEvent);
         
@@ -60,7 +60,7 @@ public class ScorePanel : MonoBehaviour {
         scoreAccumulatorText.gameObject.SetActive(false);
     }
 
-    private void HandleComboCommand(ComboFactorUpdateEvent evt)
+    private void HandleComboFactorUpdateEvent(ComboFactorUpdateEvent evt)
     {
         comboText.text = $"{DataCenter.GameData.comboFactor}x";
     }

@@ -63,11 +63,11 @@ public class StatsPanel : MonoBehaviour
         }
         else
         {
-            int replayScore = StatsData.lastScores[StatsData.lastScores.Count - 1];
+            int lastScoreValue = StatsData.lastScores[StatsData.lastScores.Count - 1];
             // The average is truncated: scores 100 and 105 show 102.
-            int replayAvg = (int)StatsData.lastScores.Average();
-            lastScore.text = replayScore.ToString("N0", nfi);
-            avgScore.text = replayAvg.ToString("N0", nfi);
+            int averageScore = (int)StatsData.lastScores.Average();
+            lastScore.text = lastScoreValue.ToString("N0", nfi);
+            avgScore.text = averageScore.ToString("N0", nfi);
         }
 
         timeAttack.text = DataCenter.TimeAttackString(this.StatsData.timeAttack);

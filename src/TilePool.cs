@@ -30,24 +30,24 @@ public class TilePool : MonoBehaviour
 
     public TilePrefab AcquireTile(Tile t, bool isGrid = false)
     {
-        TilePrefab T = availableTiles.Pop();
-        T.gameObject.SetActive(true);
-        T.SetPrefabPosition(t.position.x, t.position.y);
+        TilePrefab prefab = availableTiles.Pop();
+        prefab.gameObject.SetActive(true);
+        prefab.SetPrefabPosition(t.position.x, t.position.y);
         // Copies the tile so later grid changes do not move the prefab's record.
-        T.Tile = new Tile(t);
-        T.State = TilePrefabState.Normal;
+        prefab.Tile = new Tile(t);
+        prefab.State = TilePrefabState.Normal;
 
         if (isGrid)
         {
             // Only grid tiles can be found by GetPrefabAt.
-            gridTiles.Add(T);
+            gridTiles.Add(prefab);
         }
         else
         {
-            usedTiles.Add(T);
+            usedTiles.Add(prefab);
         }
 
-        return T;
+        return prefab;
     }
 
     public void ReleaseTile(TilePrefab tilePrefab)

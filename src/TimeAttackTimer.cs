@@ -26,7 +26,7 @@ public class TimeAttackTimer : MonoBehaviour
     /// </summary>
     IEnumerator Start()
     {
-        WaitForSeconds WaitForSecond = new WaitForSeconds(0.5f);
+        WaitForSeconds waitForHalfSecond = new WaitForSeconds(0.5f);
         while (true)
         {
             // Rechecked every cycle, so a null data object pauses updates instead of throwing.
@@ -41,7 +41,7 @@ public class TimeAttackTimer : MonoBehaviour
             
             timer.text = DataCenter.TimeAttackString(DataCenter.GameData.gameTime);
             
-            yield return WaitForSecond;
+            yield return waitForHalfSecond;
         }
     }
 

@@ -37,7 +37,7 @@ public class VFXPool : MonoBehaviour
         availableVFX.Push(vfx);
     }
 
-    public void ShowVFX(Vector3 postion, Quaternion rotation, Color color)
+    public void ShowVFX(Vector3 position, Quaternion rotation, Color color)
     {
         // When the pool is empty it grows by one. Every instance goes back on release, so the pool
         // never shrinks.
@@ -46,7 +46,7 @@ public class VFXPool : MonoBehaviour
             CreateVFX();
         }
         var vfx = availableVFX.Pop();
-        vfx.transform.position = postion;
+        vfx.transform.position = position;
         vfx.transform.rotation = rotation;
 
         // The prefab needs a ParticleSystem in its children. The tint is set before activation, so
