@@ -95,7 +95,7 @@ public class BaseGameController : MonoBehaviour
     protected virtual IEnumerator HandleLevelFailedEvent()
     {
         yield return new WaitForSeconds(3f);
-        //start new game on same dificulty
+        //start new game on same difficulty
         DataCenter.NewGameData(-1, 0);
     }
     protected virtual void HandleRestartEvent(PressRestartButtonEvent evt)

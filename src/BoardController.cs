@@ -169,7 +169,7 @@ public class BoardController : MonoBehaviour
     {
         IsGameOver = false;
 
-        // Reset update methodss
+        // Reset update methods
         StopAllCoroutines();
         StartCoroutine(UpdateComboFactor());
         StartCoroutine(UpdateCurrentGameTime());

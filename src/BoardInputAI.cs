@@ -183,7 +183,7 @@ public class BoardInputAI : MonoBehaviour
 
         sourceColumn = destColumn = 0;
 
-        // Try out the combos and gravity for each possible pair of column mvoes
+        // Try out the combos and gravity for each possible pair of column moves
         for (int sc = 0; sc < DataCenter.StaticData.BoardWidth; sc++)
         {
             for (int dc = 0; dc < DataCenter.StaticData.BoardWidth; dc++)

@@ -66,7 +66,7 @@ public class ClassicOnlineGameController : BaseGameController
                 yield return StartCoroutine(HighScoreMenu.Celebrate(HighScoreMenu.Mode.HighScore));
             }
 
-            //start new game on same dificulty
+            //start new game on same difficulty
             DataCenter.NewGameData(-1, 0);
         }
         else

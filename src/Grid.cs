@@ -235,7 +235,7 @@ public class Grid
             // Breadth-first queue. Tiles leave it once their neighbours are examined.
             connectedTilesScanned.RemoveAt(0);
 
-            for (int o = 0; o < offsets; o += 2)  // Scan arround for identical adjacent tiles
+            for (int o = 0; o < offsets; o += 2)  // Scan around for identical adjacent tiles
             {
                 int x = scannedTile.position.x + scanPattern[o];
                 int y = scannedTile.position.y + scanPattern[o + 1];

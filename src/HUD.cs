@@ -2,7 +2,7 @@ using UnityEngine;
 using FENRANO.EventsService;
 
 /// <summary>
-/// Continous score feedback UI managment
+/// Continuous score feedback UI management
 /// </summary>
 public class HUD : Menu<HUD>
 {

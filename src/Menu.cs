@@ -31,7 +31,7 @@ public abstract class Menu<T> : Menu where T : Menu<T>
     /// </summary>
     protected bool isOpen;
     /// <summary>
-    /// Animator that controls opnening/closing
+    /// Animator that controls opening/closing
     /// </summary>
     protected Animator animator;
 

@@ -28,7 +28,7 @@ public class SoundManager : MonoBehaviour
             instance = this;
         else if (instance != this)
         {
-            Debug.Log("trying to Awake the same SoumdManager twice or more");
+            Debug.Log("trying to Awake the same SoundManager twice or more");
             Destroy(gameObject);
         }
         
